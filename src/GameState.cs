@@ -1,0 +1,3 @@
+public enum GameState {
+	RUN, PAUSE, STOP
+}

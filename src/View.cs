@@ -1,0 +1,4 @@
+// The order of GameController's views
+public enum View {
+	INFO, FMENU
+}
