@@ -3,16 +3,12 @@ using UnityEngine;
 public class ScreenShot : MonoBehaviour {
 	private int count = 0;
 
-	/// <summary>
-	/// Static, so buffer file names stay distinct across instances during one run.
-	/// </summary>
-	static int tempFileCount = 0;
-
 	void Update () {
 		// count restarts at 0 each run, so new captures replace files with the same number.
 		if(Input.GetKeyDown ("k")) {
 			Debug.Log("Screen Capture");
 			count++;
+			System.IO.Directory.CreateDirectory(Application.dataPath + "/../ScreenShot");
 			SaveScreenshot (CaptureMethod.ReadPixels_Asynch, Application.dataPath + "/../ScreenShot/screen-" + count + ".png");
 		}		
 	}
@@ -31,6 +27,7 @@ public class ScreenShot : MonoBehaviour {
 			Texture2D screenshot = GetScreenshot(CaptureMethod.AppCapture_Synch);
 			byte[] pngBytes = screenshot.EncodeToPNG();
 			System.IO.File.WriteAllBytes(filePath, pngBytes);					
+			DestroyObject(screenshot);
 		} else if(method == CaptureMethod.ReadPixels_Asynch) {
 			StartCoroutine(SaveScreenshot_ReadPixelsAsynch(filePath));
 		} else if(method == CaptureMethod.ReadPixels_Synch) {
@@ -46,6 +43,7 @@ public class ScreenShot : MonoBehaviour {
 			Texture2D screenshot = GetScreenshot(CaptureMethod.RenderToTex_Synch);
 			byte[] pngBytes = screenshot.EncodeToPNG();
 			System.IO.File.WriteAllBytes(filePath, pngBytes);	
+			DestroyObject(screenshot);
 		}
 	}
 
@@ -88,6 +86,7 @@ public class ScreenShot : MonoBehaviour {
 		yield return 0;
 		byte[] pngBytes = screenShot.EncodeToPNG();
 		System.IO.File.WriteAllBytes(filePath, pngBytes);
+		DestroyObject(screenShot);
 	}
 
 	/// <summary>
@@ -96,13 +95,8 @@ public class ScreenShot : MonoBehaviour {
 	/// <param name="method">The capture method to use</param>
 	public Texture2D GetScreenshot(CaptureMethod method) {
 		if(method == CaptureMethod.AppCapture_Synch) {
-			string tempFilename = Application.dataPath + "/../ScreenShot/screenshotBuffer" + tempFileCount + ".png";
-			tempFileCount++;
-			Application.CaptureScreenshot(tempFilename);
-			WWW www = new WWW("file://" + tempFilename);
-			Texture2D screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-			while(!www.isDone); //block till it's loaded
-			www.LoadImageIntoTexture(screenshot);
+			// The file capture is written only at the end of the frame, so the texture is taken directly
+			Texture2D screenshot = ScreenCapture.CaptureScreenshotAsTexture();
 			return screenshot;
 		} else if(method == CaptureMethod.ReadPixels_Synch) {
 			Texture2D screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);

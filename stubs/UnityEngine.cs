@@ -188,7 +188,13 @@ namespace UnityEngine {
 
 		public static void Quit() => Engine.quit = true;
 
-		public static void CaptureScreenshot(string filename) => File.WriteAllBytes(filename, new Texture2D(Screen.width, Screen.height).EncodeToPNG());
+		// Written at the end of the frame, as the engine does
+		public static void CaptureScreenshot(string filename) => Engine.StartCoroutine(Capture(filename));
+
+		static IEnumerator Capture(string filename) {
+			yield return new WaitForEndOfFrame();
+			File.WriteAllBytes(filename, new Texture2D(Screen.width, Screen.height).EncodeToPNG());
+		}
 	}
 
 	// Kept in a file of the current directory, so a later run sees them
@@ -262,24 +268,14 @@ namespace UnityEngine {
 		}
 	}
 
+	public static class ScreenCapture {
+		public static Texture2D CaptureScreenshotAsTexture() => new Texture2D(Screen.width, Screen.height);
+	}
+
 	public class RenderTexture : Object {
 		public static RenderTexture active;
 
 		public RenderTexture(int width, int height, int depth) { }
-	}
-
-	public class WWW {
-		byte[] bytes;
-		public bool isDone = true;
-
-		public WWW(string url) => bytes = File.ReadAllBytes(url.Replace("file://", ""));
-
-		public void LoadImageIntoTexture(Texture2D texture) {
-			StbImageSharp.ImageResult image = StbImageSharp.ImageResult.FromMemory(bytes, StbImageSharp.ColorComponents.RedGreenBlue);
-			texture.width = image.Width;
-			texture.height = image.Height;
-			texture.data = image.Data;
-		}
 	}
 
 	public static class Social {
