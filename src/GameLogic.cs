@@ -61,7 +61,7 @@ public class GameLogic : MonoBehaviour {
 	//Get Value of the grid
 	private int getValue(int x, int y){
 		if(insideBorder(x, y) && grid[x, y] != null){
-			return (int) grid[x, y].GetComponent<Block>().value;
+			return grid[x, y].GetComponent<Block>().value;
 		}
 		return 0;
 	}
