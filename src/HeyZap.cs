@@ -5,15 +5,14 @@ public class HeyZap : MonoBehaviour {
         HeyzapAds.start("YOUR_HEYZAP_PUBLISHER_ID", HeyzapAds.FLAG_NO_OPTIONS);
         // Play is paused while an interstitial is on screen and resumed when it hides; other
         // states are ignored.
-        HZInterstitialAd.AdDisplayListener a = delegate(string adState, string adTag) {
+        HZInterstitialAd.setDisplayListener (delegate(string adState, string adTag) {
             if (adState.Equals ("show")) {
                 GameLogic.Ins.Pause ();
             }
             if (adState.Equals("hide")) {
                 GameLogic.Ins.Resume();
             }
-        };
-        HZInterstitialAd.setDisplayListener (a);
+        });
     }
     void OnStop () {
         HZInterstitialAd.show ("default");

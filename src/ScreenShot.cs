@@ -96,8 +96,7 @@ public class ScreenShot : MonoBehaviour {
 	public Texture2D GetScreenshot(CaptureMethod method) {
 		if(method == CaptureMethod.AppCapture_Synch) {
 			// The file capture is written only at the end of the frame, so the texture is taken directly
-			Texture2D screenshot = ScreenCapture.CaptureScreenshotAsTexture();
-			return screenshot;
+			return ScreenCapture.CaptureScreenshotAsTexture();
 		} else if(method == CaptureMethod.ReadPixels_Synch) {
 			Texture2D screenshot = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
 			// Reads whatever the current render target holds at call time, with no end-of-frame
